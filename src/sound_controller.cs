@@ -1,33 +1,5 @@
 using UnityEngine;
 
-public enum se_name
-{
-    DUMMY=0,
-    BTN1,       //ボタン
-    BTN2,
-    BTN3,
-    OPEN,       //ゲート開く
-    CLOSE,
-    BLOCK_ON,    //ブロック出現
-    BLOCK_OFF,    //ブロック消す
-    BALL_HIT1,  //ボールがぶつかる音
-    BALL_HIT2,      //ボールがかする音
-    GOAL,       //ゴール
-    START,    //スタートボタンを押した
-    DOT,
-
-    MOVE_ALUMI, //自分同士の接触
-    MOVE_GLASS,
-    MOVE_METAL,
-    MOVE_BAG,
-    MOVE_GOAL,
-    MOVE_GLASS2,
-    MOVE_WOOD,
-    MOVE_SARA,
-    MOVE_BUMPER,
-    MOVE_CANDY
-}
-
 public struct se_data
 {
     public string file;
@@ -144,7 +116,7 @@ public class sound_controller : MonoBehaviour
         }
     }
 
-    public void PlaySound_one(se_name n, float pitch)
+    public void PlaySound_one(se_name n, float pitch = 1.0f)
     {
         audios_one.volume = volume_se * se_table[(int)n].vol;
         audios_one.clip = clip_se[(int)n];      // 再生するサウンドを設定
@@ -177,7 +149,7 @@ public class sound_controller : MonoBehaviour
         ban_overlap_cnt = 2;
     }
 
-    public void PlaySound(se_name n, float pitch)
+    public void PlaySound(se_name n, float pitch = 1.0f)
     {
         audios_se[channel_num].volume = volume_se * se_table[(int)n].vol;
         audios_se[channel_num].clip = clip_se[(int)n];

@@ -608,11 +608,19 @@ btn_continue.SetActive(false);
 
     public TouchInfo GetTouch()
     {
+                if (Input.touchCount > 0)
+                {
+                    return (TouchInfo)((int)Input.GetTouch(0).phase);
+                }
                 return TouchInfo.None;
     }
 
     public Vector3 GetTouchPosition()
     {
+                if (Input.touchCount > 0)
+                {
+                    return Input.GetTouch(0).position;
+                }
                 return Vector3.zero;
     }
 
