@@ -135,7 +135,7 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("Exception: " + e.Message);
+                    Console.WriteLine($"Exception: {e.GetType().FullName}: {e.Message}");
                     t.killed = true;
                 }
                 if (t.killed || t.done) active.Remove(t);
