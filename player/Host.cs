@@ -75,7 +75,14 @@ public static class Host
             // Input comes before its frame runs; a dump shows the screen after it.
             int until = dump ? at : at - 1;
             if (until > frame) { Frames(until - frame); frame = until; }
-            if (parts.Length > 1) Exec(parts[1]);
+            try
+            {
+                if (parts.Length > 1) Exec(parts[1]);
+            }
+            catch (ArgumentException e)
+            {
+                Console.WriteLine(e.Message);
+            }
         }
     }
 
