@@ -98,5 +98,11 @@ public abstract class GameTest : IDisposable
     protected static GameObject Place(obj_type type, int mx, int my) =>
         (GameObject)Call(start1, "set_object", type, new Vector2(mx, my), Vector2.zero);
 
+    /// <summary>Holds every ball still, as if resting where the physics engine would stop it.</summary>
+    protected static void Rest()
+    {
+        foreach (var b in Balls()) { b.GetComponent<Rigidbody2D>().isKinematic = true; b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; }
+    }
+
     protected static GameObject[] Balls() => Get<GameObject[]>(start1, "ball").Where(b => b != null).ToArray();
 }

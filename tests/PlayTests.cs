@@ -29,11 +29,8 @@ public class PlayTests : GameTest
     {
         PlayStage(1);
         Frames(2);
-        var ball = Balls().Single();
-        var body = ball.GetComponent<Rigidbody2D>();
-        body.isKinematic = true;
-        body.velocity = Vector2.zero;
-        return ball;
+        Rest();
+        return Balls().Single();
     }
 
     static Vector2 Vel(GameObject ball) => ball.GetComponent<Rigidbody2D>().velocity;
@@ -213,9 +210,8 @@ public class PlayTests : GameTest
     {
         ToPlay();
         Frames(2);
-        var body = Balls().Single().GetComponent<Rigidbody2D>();
-        body.isKinematic = true;
-        body.velocity = Vector2.zero;
+        Assert.Single(Balls());
+        Rest();
         Host.Exec($"trigger {BALL} goal_deep");
         RunUntil(() => mode == gamemode.CLEAR);
         Frames(1);

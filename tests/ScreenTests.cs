@@ -22,11 +22,6 @@ public class ScreenTests : GameTest
         return Kids(GameObject.Find("root_select")).Where(g => g.name == "pf_stage(Clone)").ToArray();
     }
 
-    static void Freeze()
-    {
-        foreach (var b in Balls()) { b.GetComponent<Rigidbody2D>().isKinematic = true; b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; }
-    }
-
     [Fact]
     public void stage_select_pages_and_plays_a_stage_with_the_balls_paused()
     {
@@ -183,7 +178,7 @@ public class ScreenTests : GameTest
     {
         PlayStage(1);
         Frames(1);
-        Freeze();
+        Rest();
         Frames(125);
         Assert.Equal(0, ActiveSlots());
         var fx = GameObject.Find("root_effect");
