@@ -90,6 +90,9 @@ public static class Host
     public static void Exec(string command)
     {
         var a = command.Trim().Split(' ');
+        // The contact commands name the reporting object and the one it touches.
+        bool contact = a[0].EndsWith("contact") || a[0].EndsWith("trigger");
+        GameObject obj = contact ? Need(a[1]) : null, other = contact ? Need(a[2]) : null;
         switch (a[0])
         {
             case "touch":
@@ -100,21 +103,15 @@ public static class Host
                 break;
             case "contact":
             case "uncontact":
-                var obj = Need(a[1]);
-                var other = Need(a[2]);
                 obj.SendMessage(a[0] == "contact" ? "OnCollisionEnter2D" : "OnCollisionExit2D", new Collision2D(other, Velocity(other) - Velocity(obj)));
                 break;
             case "trigger":
-                var t_obj = Need(a[1]);
-                var t_other = Need(a[2]);
-                t_obj.SendMessage("OnTriggerEnter2D", t_other.GetComponent<Collider2D>());
-                stays.Add((t_obj, t_other));
+                obj.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
+                stays.Add((obj, other));
                 break;
             case "untrigger":
-                var u_obj = Need(a[1]);
-                var u_other = Need(a[2]);
-                stays.RemoveAll(s => s.obj == u_obj && s.other == u_other);
-                u_obj.SendMessage("OnTriggerExit2D", u_other.GetComponent<Collider2D>());
+                stays.RemoveAll(s => s.obj == obj && s.other == other);
+                obj.SendMessage("OnTriggerExit2D", other.GetComponent<Collider2D>());
                 break;
             case "dump":
                 Console.Write(Dump(a.Length > 1 ? Need(a[1]) : null));
