@@ -306,12 +306,17 @@ public class data : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads the bundled stage through a jar URL, which fits the Android package layout.
+	/// Reads the copy in persistentDataPath when there is one, as exist_stage_data looks first, and
+	/// otherwise the bundled stage through a jar URL, which fits the Android package layout.
 	/// </summary>
 	public void stage_data_load(int num)
 	{
 		int[] buf1 = new int[MAPY_MAX * MAPX_MAX];
 		string file1 = "jar:file://" + Application.dataPath + string.Format("!/assets/dr_st{0:D3}", num + 1);
+		if (File.Exists(Application.persistentDataPath + string.Format("/dr_st{0:D3}", num + 1)))
+		{
+			file1 = "file://" + Application.persistentDataPath + string.Format("/dr_st{0:D3}", num + 1);
+		}
 		WWW www1 = new WWW(file1);
 		// Busy-waits on the request, blocking the main thread until the file is read.
 		while(!www1.isDone) { }

@@ -341,6 +341,11 @@ public class start_controller : MonoBehaviour
                     Destroy(level_bar);
                     reset_stage();
                     map_make();
+                    if (current_stage == 0)
+                    {
+                        tutorial_cnt = 1;
+                        tutorial_disp();
+                    }
                     fade.GetComponent<Image>().color = new Color(0, 0, 0, 0.75f); ;
                     fade.GetComponent<Image>().DOFade(0f, 0.5f);
                 }
