@@ -68,7 +68,8 @@ namespace DG.Tweening
 
         internal override void Apply(float e)
         {
-            float s = e * duration;
+            // At the sequence's end each tween it holds runs to its own end, whatever rounding leaves of s - at.
+            float s = e >= 1 ? float.PositiveInfinity : e * duration;
             for (int i = 0; i < items.Count && !killed; i++)
                 if (!items[i].done && s >= items[i].at) items[i].Run(s - items[i].at);
         }

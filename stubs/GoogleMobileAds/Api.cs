@@ -41,11 +41,12 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
-        // Shows nothing; the user closes it at once.
+        // Shows nothing but a line saying so; the user closes it at once.
         public void Show()
         {
             if (!loaded) return;
             loaded = false;
+            Console.WriteLine("InterstitialAd: shown");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 

@@ -85,7 +85,6 @@ namespace UnityEngine
         public Transform transform => (Transform)comps[0];
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
         {
@@ -169,8 +168,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -196,8 +193,6 @@ namespace UnityEngine
         internal static int suppress, deferAwake;
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
-        public static int frameCount { get; private set; } // host side
-
         // host side
         public static GameObject[] Roots() => all.Where(g => !g.destroyed && g.transform.parent == null).ToArray();
 
@@ -210,7 +205,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             Input.BeginFrame();
             Input.EndFrame();
-            frameCount = 0;
         }
 
         // host side
@@ -220,15 +214,21 @@ namespace UnityEngine
             foreach (var g in all.ToArray())
                 foreach (var rb in g.GetComponents<Rigidbody2D>())
                     if (g.activeInHierarchy) rb.Step(Time.deltaTime);
-            var snap = behaviours.ToArray();
-            foreach (var mb in snap)
-                if (mb.awoken && !mb.started && Live(mb)) { mb.started = true; Call(mb, "Start"); }
+            var snap = StartPending();
             foreach (var mb in snap)
                 if (mb.started && Live(mb)) Call(mb, "Update");
             Guard(() => DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.deltaTime));
             ProcessDestroys();
             Input.EndFrame();
-            frameCount++;
+        }
+
+        // host side: Start runs for each behaviour that is awake and not yet started, as a frame runs it first.
+        public static MonoBehaviour[] StartPending()
+        {
+            var snap = behaviours.ToArray();
+            foreach (var mb in snap)
+                if (mb.awoken && !mb.started && Live(mb)) { mb.started = true; Call(mb, "Start"); }
+            return snap;
         }
 
         static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
@@ -295,8 +295,8 @@ namespace UnityEngine
             return methods[(type, name, withArg)] = found;
         }
 
-        // An exception in a script is logged and the frame goes on.
-        internal static void Guard(Action a)
+        // An exception in a script is logged and the frame goes on. Also host side.
+        public static void Guard(Action a)
         {
             try { a(); }
             catch (Exception e)

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: 2-D bodies that fall and move by their velocity; contacts come from the host.
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Impulse = 1 }
 
     public static class Physics2D
     {
@@ -13,15 +13,13 @@ namespace UnityEngine
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public float gravityScale { get; set; } = 1;
         public float mass { get; set; } = 1;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
-            velocity += force / mass * (mode == ForceMode2D.Force ? Time.deltaTime : 1);
+        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force / mass;
 
         internal void Step(float dt)
         {
-            if (!isKinematic) velocity += Physics2D.gravity * gravityScale * dt;
+            if (!isKinematic) velocity += Physics2D.gravity * dt;
             transform.position += (Vector3)(velocity * dt);
         }
     }

@@ -22,7 +22,7 @@ namespace UnityEngine.UI
     public class Button : Behaviour
     {
         public bool interactable { get; set; } = true;
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
         public class ButtonClickedEvent
         {
