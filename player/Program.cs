@@ -11,9 +11,9 @@ public static class Program
             Console.Error.WriteLine("usage: player <persistentDataPath> <script|-> [width height]");
             return 2;
         }
-        if (args.Length == 4) Host.Start(args[0], int.Parse(args[2]), int.Parse(args[3]));
-        else Host.Start(args[0]);
-        using (var script = args[1] == "-" ? Console.In : File.OpenText(args[1])) Host.Run(script);
+        if (args.Length == 4) Host.start(args[0], int.Parse(args[2]), int.Parse(args[3]));
+        else Host.start(args[0]);
+        using (var script = args[1] == "-" ? Console.In : File.OpenText(args[1])) Host.run(script);
         return 0;
     }
 }

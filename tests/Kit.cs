@@ -17,10 +17,10 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Console.SetOut(output);
-        Host.Start(dir);
+        Host.start(dir);
     }
 
-    /// <summary>Set by a test that makes the game log an exception on purpose.</summary>
+    /// <summary>set by a test that makes the game log an exception on purpose.</summary>
     protected bool errors_expected;
 
     public void Dispose()
@@ -41,33 +41,33 @@ public abstract class GameTest : IDisposable
     const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     /// <summary>A private field of one of the game's scripts.</summary>
-    protected static T Get<T>(object obj, string field) => (T)obj.GetType().GetField(field, ANY).GetValue(obj);
-    protected static void Set(object obj, string field, object value) => obj.GetType().GetField(field, ANY).SetValue(obj, value);
+    protected static T get<T>(object obj, string field) => (T)obj.GetType().GetField(field, ANY).GetValue(obj);
+    protected static void set(object obj, string field, object value) => obj.GetType().GetField(field, ANY).SetValue(obj, value);
 
     /// <summary>Calls a private method of one of the game's scripts, as its own code does.</summary>
-    protected static object Call(object obj, string method, params object[] args) =>
+    protected static object call(object obj, string method, params object[] args) =>
         obj.GetType().GetMethods(ANY).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(obj, args);
 
-    protected static void Frames(int n) => Host.Frames(n);
+    protected static void frames(int n) => Host.frames(n);
 
-    protected static void RunUntil(Func<bool> done, int max = 1200)
+    protected static void run_until(Func<bool> done, int max = 1200)
     {
-        for (int i = 0; i < max && !done(); i++) Host.Frames(1);
+        for (int i = 0; i < max && !done(); i++) Host.frames(1);
         Assert.True(done(), "condition not reached in " + max + " frames");
     }
 
-    protected static void ToPlay() => RunUntil(() => mode == gamemode.PLAY);
+    protected static void to_play() => run_until(() => mode == gamemode.PLAY);
 
     /// <summary>Plays stage num from its start, as the stage select's stage buttons do.</summary>
-    protected static void PlayStage(int num)
+    protected static void play_stage(int num)
     {
-        ToPlay();
+        to_play();
         start1.current_stage = num;
         start1.setting_stage();
     }
 
     /// <summary>The screen point over world point w.</summary>
-    protected static Vector2 Screen_of(Vector3 w)
+    protected static Vector2 screen_of(Vector3 w)
     {
         var cam = Camera.main;
         float scale = Screen.height / (2 * cam.orthographicSize);
@@ -75,16 +75,16 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>Touches map cell (mx, my) of root_block and runs that frame.</summary>
-    protected static void Tap(int mx, int my, GameObject root_block = null)
+    protected static void tap(int mx, int my, GameObject root_block = null)
     {
         var w = (root_block ?? start1.root_block).transform.TransformPoint(new Vector3(mx * 80, -my * 80, 0));
-        var s = Screen_of(w);
-        Host.Exec(FormattableString.Invariant($"touch {s.x} {s.y}"));
-        Frames(1);
+        var s = screen_of(w);
+        Host.exec(FormattableString.Invariant($"touch {s.x} {s.y}"));
+        frames(1);
     }
 
     /// <summary>Index in start_controller.objs of the first object of that type, -1 if none.</summary>
-    protected static int Obj(obj_type type, int mx = -1, int my = -1)
+    protected static int obj(obj_type type, int mx = -1, int my = -1)
     {
         for (int i = 0; i < data.OBJMAX; i++)
         {
@@ -95,14 +95,14 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>Places an object on the map through start_controller's own set_object, as map_make does.</summary>
-    protected static GameObject Place(obj_type type, int mx, int my) =>
-        (GameObject)Call(start1, "set_object", type, new Vector2(mx, my), Vector2.zero);
+    protected static GameObject place(obj_type type, int mx, int my) =>
+        (GameObject)call(start1, "set_object", type, new Vector2(mx, my), Vector2.zero);
 
     /// <summary>Holds every ball still, as if resting where the physics engine would stop it.</summary>
-    protected static void Rest()
+    protected static void rest()
     {
-        foreach (var b in Balls()) { b.GetComponent<Rigidbody2D>().isKinematic = true; b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; }
+        foreach (var b in balls()) { b.GetComponent<Rigidbody2D>().isKinematic = true; b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; }
     }
 
-    protected static GameObject[] Balls() => Get<GameObject[]>(start1, "ball").Where(b => b != null).ToArray();
+    protected static GameObject[] balls() => get<GameObject[]>(start1, "ball").Where(b => b != null).ToArray();
 }

@@ -9,7 +9,7 @@ public class RuleTests : GameTest
     [Fact]
     public void block_pos_finds_the_diamond_cell_in_both_copies()
     {
-        Frames(1);
+        frames(1);
         var edit = new GameObject("edit").AddComponent<edit_mode>();
         edit.enabled = false;
         foreach (var (mx, my) in new[] { (0, 0), (4, 10), (5, 7), (-1, 1), (-2, -2) })
@@ -32,7 +32,7 @@ public class RuleTests : GameTest
     [Fact]
     public void scroll_stops_keep_ten_and_drop_the_highest()
     {
-        Frames(1);
+        frames(1);
         data1.reset_scr_stop();
         Assert.Equal(-100000f, data1.top_scr_stop());
         for (int i = 10; i >= 1; i--) data1.set_scr_stop(i * 10);
@@ -49,38 +49,38 @@ public class RuleTests : GameTest
     [Fact]
     public void sounds_rotate_channels_and_ball_hits_are_gated()
     {
-        Frames(1);
-        var se = Get<AudioSource[]>(sound1, "audios_se");
-        var one = Get<AudioSource>(sound1, "audios_one");
+        frames(1);
+        var se = get<AudioSource[]>(sound1, "audios_se");
+        var one = get<AudioSource>(sound1, "audios_one");
         for (int i = 0; i < 12; i++) sound1.PlaySound(se_name.BTN1);
         Assert.All(se, s => Assert.Equal("se01btn", s.clip.name));
         sound1.PlaySound(se_name.BTN2, 1.5f);
         Assert.Equal(("se02btn", 0.3f, 1.5f), (se[0].clip.name, se[0].volume, se[0].pitch));
         Assert.Equal("se01btn", se[1].clip.name);
-        Assert.Equal(1, Get<int>(sound1, "channel_num"));
+        Assert.Equal(1, get<int>(sound1, "channel_num"));
 
         sound1.PlaySound4ball(se_name.BALLHIT1, 0.09f);
         Assert.Equal("se01btn", se[1].clip.name);
         sound1.PlaySound4ball(se_name.BALLHIT1, 0.5f);
         Assert.Equal(("se08ballhit", 0.25f), (se[1].clip.name, se[1].volume));
-        Assert.Equal(1, Get<int>(sound1, "channel_num"));
-        Frames(1);
+        Assert.Equal(1, get<int>(sound1, "channel_num"));
+        frames(1);
         sound1.PlaySound4ball(se_name.HIT_CUP, 1f);
         Assert.Equal("se08ballhit", se[1].clip.name);
-        Frames(1);
+        frames(1);
         sound1.PlaySound4ball(se_name.HIT_CUP, 1f);
         Assert.Equal("se09ballhit", se[1].clip.name);
 
         sound1.PlaySound_one(se_name.GOAL0);
         Assert.Equal(("se10goal", 0.3f), (one.clip.name, one.volume));
         Assert.Equal("se09ballhit", se[1].clip.name);
-        Assert.Equal(1, Get<int>(sound1, "channel_num"));
+        Assert.Equal(1, get<int>(sound1, "channel_num"));
     }
 
     [Fact]
     public void string_localize_follows_the_system_language()
     {
-        Frames(1);
+        frames(1);
         try
         {
             var got = new[] { SystemLanguage.Japanese, SystemLanguage.ChineseSimplified, SystemLanguage.ChineseTraditional, SystemLanguage.Unknown, SystemLanguage.English }
@@ -93,7 +93,7 @@ public class RuleTests : GameTest
     [Fact]
     public void stage_files_save_row_major_and_exist_from_either_folder()
     {
-        Frames(1);
+        frames(1);
         data1.stage_data_load(0);
         Assert.Equal((int)obj_type.START_YELLOW, data1.stage_buf[1, 3]);
         Assert.Equal((int)obj_type.GOAL1, data1.stage_buf[10, 4]);
