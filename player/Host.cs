@@ -122,13 +122,6 @@ public static class Host
         }
     }
 
-    static GameObject need(string name)
-    {
-        var obj = GameObject.Find(name);
-        if (obj == null) throw new ArgumentException("no active object named " + name);
-        return obj;
-    }
-
     static Vector2 velocity(GameObject obj)
     {
         var body = obj.GetComponentInParent<Rigidbody2D>();
@@ -136,10 +129,10 @@ public static class Host
     }
 
     /// <summary>The nth (from 1) active object named name, in hierarchy order.</summary>
-    static GameObject need(string name, int n)
+    static GameObject need(string name, int n = 1)
     {
         var obj = PlayerLoop.Roots().SelectMany(r => active_tree(r.transform)).Where(g => g.name == name).ElementAtOrDefault(n - 1);
-        if (obj == null) throw new ArgumentException("no active object " + n + " named " + name);
+        if (obj == null) throw new ArgumentException("no active object named " + name + (n > 1 ? " number " + n : ""));
         return obj;
     }
 
