@@ -313,9 +313,10 @@ public class data : MonoBehaviour
 	{
 		int[] buf1 = new int[MAPY_MAX * MAPX_MAX];
 		string file1 = "jar:file://" + Application.dataPath + string.Format("!/assets/dr_st{0:D3}", num + 1);
-		if (File.Exists(Application.persistentDataPath + string.Format("/dr_st{0:D3}", num + 1)))
+		string file_save = Application.persistentDataPath + string.Format("/dr_st{0:D3}", num + 1);
+		if (File.Exists(file_save))
 		{
-			file1 = "file://" + Application.persistentDataPath + string.Format("/dr_st{0:D3}", num + 1);
+			file1 = "file://" + file_save;
 		}
 		WWW www1 = new WWW(file1);
 		// Busy-waits on the request, blocking the main thread until the file is read.
