@@ -102,8 +102,8 @@ public class eff_perfect02 : MonoBehaviour
                     }
 
                     LineRenderer lr = eff_sprite[n].GetComponent<LineRenderer>();
-                    lr.SetPosition(0, transform.TransformPoint(new Vector3(eff_datas[n].var1, 0f, 0f)));
-                    lr.SetPosition(1, transform.TransformPoint(new Vector3(900f, 0f, 0f)));
+                    lr.SetPosition(0, new Vector3(eff_datas[n].var1, 0f, 0f));
+                    lr.SetPosition(1, new Vector3(900f, 0f, 0f));
                     // This runs after drawing, so the streak is still positioned on the frame it
                     // is removed.
                     if (flg_progress == 1)
@@ -125,10 +125,10 @@ public class eff_perfect02 : MonoBehaviour
                     if (eff_datas[n].cnt < eff_datas[n].end_frame)
                     {
                         LineRenderer lr2 = eff_sprite[n].GetComponent<LineRenderer>();
-                        lr2.SetPosition(0, transform.TransformPoint(new Vector3(eff_datas[n].var1, 0f, 0f)));
+                        lr2.SetPosition(0, new Vector3(eff_datas[n].var1, 0f, 0f));
                         // Both ends mirror var1, so the line stays centred while it shrinks from
                         // 1800 units wide to zero.
-                        lr2.SetPosition(1, transform.TransformPoint(new Vector3(-eff_datas[n].var1, 0f, 0f)));
+                        lr2.SetPosition(1, new Vector3(-eff_datas[n].var1, 0f, 0f));
                     }
                     if (eff_datas[n].cnt > eff_datas[n].end_frame)
                     {

@@ -144,8 +144,7 @@ public class menu : MonoBehaviour
 
     public void close()
     {
-        // Saves only when a sound setting changed. The BGM toggle does not set flg_change, so a
-        // BGM change alone is not saved here.
+        // Saves only when a sound or BGM setting changed.
         if (flg_change) data1.data_save();
         sound1.PlaySound(se_name.BTN2, 1.0f);
         effect1.group_dot_diffusion_menu(btn_close.transform.localPosition, color_name.MENU_BLACK);
@@ -217,6 +216,7 @@ public class menu : MonoBehaviour
     /// </summary>
     public void push_bgm()
     {
+        flg_change = true;
         if (data1.dr_save1.bgm_num == 0)
         {
             data1.dr_save1.bgm_num = 1;

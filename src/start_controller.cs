@@ -581,6 +581,7 @@ btn_continue.SetActive(false);
         tutorial_cnt = 0;
         if (current_stage == 0)
         {
+            Destroy(pf_tuto);
             pf_tuto = Instantiate(Resources.Load<GameObject>("pf_canvas_tuto"));
         }
         else

@@ -293,6 +293,7 @@ public class PlayTests : GameTest
         to_miss_wait(1300);
         Host.click("btn_continue");
         run_until(() => mode == gamemode.PLAY);
+        Assert.Single(PlayerLoop.Roots(), g => g.name == "pf_canvas_tuto(Clone)");
         var root_block = start1.root_block.transform;
         var finger = Enumerable.Range(0, root_block.childCount).Select(root_block.GetChild).Single(t => t.GetComponent<SpriteRenderer>()?.sprite?.name == "finger");
         Assert.Equal(start1.rootblock_pos(new Vector2(5, 7)) + new Vector2(40, -30), (Vector2)finger.localPosition);

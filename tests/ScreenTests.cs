@@ -168,6 +168,7 @@ public class ScreenTests : GameTest
         Host.click("btn_bgm");
         Assert.Contains("btn_bgm is not interactable", output.ToString());
         close_menu();
+        Assert.False(File.Exists(Path.Combine(dir, "candy1")));
 
         data1.dr_save1.total_score = 500;
         open_menu();
@@ -177,8 +178,10 @@ public class ScreenTests : GameTest
         Assert.Equal((1, "btn_bgm2"), (data1.dr_save1.bgm_num, sp("btn_bgm")));
         Host.click("btn_bgm");
         Assert.Equal((0, "btn_bgm1"), (data1.dr_save1.bgm_num, sp("btn_bgm")));
+        Host.click("btn_bgm");
         close_menu();
-        Assert.False(File.Exists(Path.Combine(dir, "candy1")));
+        Assert.Contains("<bgm_num>1</bgm_num>", File.ReadAllText(Path.Combine(dir, "candy1")));
+        File.Delete(Path.Combine(dir, "candy1"));
 
         open_menu();
         Assert.Equal("btn_sound1", sp("btn_sound"));
@@ -267,6 +270,8 @@ public class ScreenTests : GameTest
         Assert.False(data1.flg_eff_end);
         frames(30);
         Assert.Equal(6, kids(p2).Count(g => g.name == "pf_line(Clone)"));
+        // The layer is tilted, and the line draws in its own space: its far end stays on its own X axis.
+        Assert.Equal(new Vector3(900, 0, 0), kids(p2).First(g => g.name == "pf_line(Clone)").GetComponent<LineRenderer>().GetPosition(1));
         frames(60);
         Assert.Contains("challenge100", kids(p2).Select(sp));
         frames(80);

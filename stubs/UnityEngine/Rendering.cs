@@ -44,6 +44,7 @@ namespace UnityEngine
         Vector3[] points = new Vector3[2];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
+        public Vector3 GetPosition(int index) => points[index];
         public float startWidth { get; set; } = 1;
         public float endWidth { get; set; } = 1;
         public Color startColor { get; set; } = Color.white;
