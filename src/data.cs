@@ -318,7 +318,7 @@ public class data : MonoBehaviour
 		{
 			file1 = "file://" + file_save;
 		}
-		WWW www1 = new WWW(file1);
+		using WWW www1 = new WWW(file1);
 		// Busy-waits on the request, blocking the main thread until the file is read.
 		while(!www1.isDone) { }
 		if (www1.isDone)

@@ -121,11 +121,10 @@ public class effect_controller : MonoBehaviour{
 					// whatever value i holds when the tween runs.
 					int ii = i;
 					eff_datas [i].var1 = 10f;
-					// Tweens the radius from 10 up to prm1 over 2 s. The tween has no id and is
-					// not held by seq_sprite, so effect_reset does not kill it; it only writes
-					// into the plain data in eff_datas.
+					// Tweens the radius from 10 up to prm1 over 2 s. The tween targets the sprite's
+					// transform, so the DOKill in effect_reset stops it when the slot is freed.
 					DOTween.To (() => eff_datas [ii].var1, x => eff_datas [ii].var1 = x, eff_datas [i].prm1, 2f)
-						.SetEase (Ease.OutQuart);
+						.SetEase (Ease.OutQuart).SetTarget (eff_sprite [i].transform);
 				}
 
 				float radius1 = eff_datas [i].var1;
@@ -161,7 +160,7 @@ public class effect_controller : MonoBehaviour{
 					// OutElastic overshoots past prm1 before settling, which gives the ring its
 					// bounce.
 					DOTween.To (() => eff_datas [ii].var1, x => eff_datas [ii].var1 = x, eff_datas [i].prm1, 0.6f)
-						.SetEase (Ease.OutElastic);
+						.SetEase (Ease.OutElastic).SetTarget (eff_sprite [i].transform);
 				}
 
 				float radius2 = eff_datas [i].var1;
@@ -191,7 +190,7 @@ public class effect_controller : MonoBehaviour{
 					// Grows from 16 to 80 no matter what radius the caller wanted; prm1 is not
 					// used by this type.
 					DOTween.To (() => eff_datas [ii].var1, x => eff_datas [ii].var1 = x, 80f, 2f)
-						.SetEase (Ease.OutQuart);
+						.SetEase (Ease.OutQuart).SetTarget (eff_sprite [i].transform);
 				}
 
 				float radius3 = eff_datas [i].var1;
@@ -221,7 +220,7 @@ public class effect_controller : MonoBehaviour{
 					// Grows from 8 to 30 over 0.5 s. end_frame 40 frees the slot at about 0.67 s
 					// at 60 fps.
 					DOTween.To (() => eff_datas [ii].var1, x => eff_datas [ii].var1 = x, 30f, 0.5f)
-						.SetEase (Ease.OutQuart);
+						.SetEase (Ease.OutQuart).SetTarget (eff_sprite [i].transform);
 				}
 
 				float radius4 = eff_datas [i].var1;
@@ -252,9 +251,9 @@ public class effect_controller : MonoBehaviour{
 					eff_datas [i].var2 = 0f;
 					int ii = i;
 					DOTween.To (() => eff_datas [ii].var1, x => eff_datas [ii].var1 = x, 360f, 1.5f)
-						.SetEase (Ease.OutQuart);
+						.SetEase (Ease.OutQuart).SetTarget (eff_sprite [i].transform);
 					DOTween.To (() => eff_datas [ii].var2, x => eff_datas [ii].var2 = x, 310f, 1f)
-						.SetEase (Ease.Linear).SetDelay(0.5f);
+						.SetEase (Ease.Linear).SetDelay(0.5f).SetTarget (eff_sprite [i].transform);
 				}
 
 				float radius6 = eff_datas [i].prm1;

@@ -399,7 +399,7 @@ public class start_controller : MonoBehaviour
                     eff_result = Instantiate(Resources.Load<GameObject>("pf_eff_perfect01"));
                     eff_result.transform.SetParent(root.transform);
                     effect_paper();
-                    if (now_score == 999)
+                    if (now_score == 9999)
                     {
                         sound1.bgm_stop();
                     }

@@ -67,7 +67,7 @@ namespace UnityEngine
     }
 
     // Reads local files at once; the Android form jar:file://<dataPath>!/assets/<name> reads StreamingAssets/<name>.
-    public class WWW
+    public class WWW : IDisposable
     {
         public string text { get; }
         public bool isDone => true;
@@ -80,5 +80,8 @@ namespace UnityEngine
             else if (url.StartsWith("file://")) path = url.Substring(7);
             text = File.Exists(path) ? File.ReadAllText(path) : "";
         }
+
+        /// <summary>The file is read whole at once, so there is nothing left to release.</summary>
+        public void Dispose() { }
     }
 }
