@@ -152,6 +152,7 @@ public class ScreenTests : GameTest
     [Fact]
     public void menu_shows_rank_and_level_and_saves_only_a_change()
     {
+        string save = Path.Combine(dir, "candy1");
         to_play();
         foreach (var (best, pic) in new[] { (19, "pic1"), (20, "pic2"), (59, "pic2"), (60, "pic3"), (99, "pic3"), (100, "pic4"), (299, "pic4"), (300, "pic5"), (499, "pic5"), (500, "pic6") })
         {
@@ -168,7 +169,7 @@ public class ScreenTests : GameTest
         Host.click("btn_bgm");
         Assert.Contains("btn_bgm is not interactable", output.ToString());
         close_menu();
-        Assert.False(File.Exists(Path.Combine(dir, "candy1")));
+        Assert.False(File.Exists(save));
 
         data1.dr_save1.total_score = 500;
         open_menu();
@@ -180,8 +181,8 @@ public class ScreenTests : GameTest
         Assert.Equal((0, "btn_bgm1"), (data1.dr_save1.bgm_num, sp("btn_bgm")));
         Host.click("btn_bgm");
         close_menu();
-        Assert.Contains("<bgm_num>1</bgm_num>", File.ReadAllText(Path.Combine(dir, "candy1")));
-        File.Delete(Path.Combine(dir, "candy1"));
+        Assert.Contains("<bgm_num>1</bgm_num>", File.ReadAllText(save));
+        File.Delete(save);
 
         open_menu();
         Assert.Equal("btn_sound1", sp("btn_sound"));
@@ -196,7 +197,7 @@ public class ScreenTests : GameTest
         Assert.Contains("OpenURL: http://games.example/privacypolicy.html", output.ToString());
         Assert.Matches(@"OpenURL: mailto:support@games\.example\?subject=\w+&body=" + Regex.Escape(Uri.EscapeDataString("\n\n\n ---------------------- \nDevice   : \n")), output.ToString());
         close_menu();
-        Assert.True(File.Exists(Path.Combine(dir, "candy1")));
+        Assert.True(File.Exists(save));
     }
 
     [Fact]
